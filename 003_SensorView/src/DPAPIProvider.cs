@@ -1,0 +1,40 @@
+using System;
+using System.ComponentModel;
+using System.Text;
+
+namespace SensorView
+{
+    public class DPAPIProvider
+    {
+        /// <summary>
+        /// ASCII encoding turns non-ASCII characters into '?', so they do not come back on
+        /// unprotect.
+        /// </summary>
+        public static byte[] ProtectData(string input, DPAPI.KeyType keyType)
+        {
+            return DPAPI.Encrypt(keyType, Encoding.ASCII.GetBytes(input), null, string.Empty);
+        }
+
+        public static string UnprotectData(byte[] input)
+        {
+            try
+            {
+                string a;
+                return Encoding.ASCII.GetString(DPAPI.Decrypt(input, null, out a));
+            }
+            catch (Exception e)
+            {
+                // GetBaseException unwraps nested exceptions to reach the innermost cause.
+                var ex = e.GetBaseException() as Win32Exception;
+                // Only this one error code returns an empty string. Every other failure is
+                // rethrown with its stack intact.
+                if (ex != null && ex.ErrorCode == -2147467259)
+                {
+                    return "";
+                }
+
+                throw;
+            }
+        }
+    }
+}
