@@ -937,7 +937,7 @@ namespace InstallSupport
             }
 
             // update the current installation
-            Log.WriteLog(string.Format("Attempting to finialize update with setup at \"{0}\"", CombinePaths(installRoot, "App", buildName, "setup.exe")));
+            Log.WriteLog(string.Format("Attempting to finialize update with setup at \"{0}\"", CombinePaths(installRoot, "SensorView", "App", buildName, "setup.exe")));
             RegisterAspNetWithIIS();
             AppSetupWrapper wrapper = new AppSetupWrapper(CombinePaths(
                 installRoot,
