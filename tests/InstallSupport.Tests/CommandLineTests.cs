@@ -6,7 +6,7 @@ public class CommandLineTests
     [Fact]
     public void HelpPrintsTheHeadingAndEveryOption()
     {
-        var result = InstallSupportExe.Run(Path.GetTempPath(), null, "--help");
+        var result = InstallSupportExe.Run(Path.GetTempPath(), null, null, "--help");
         Assert.Equal(0, result.ExitCode);
         Assert.StartsWith("InstallRegistration", result.Out);
         Assert.Contains("--set-proxy", result.Out);
@@ -19,11 +19,11 @@ public class CommandLineTests
     [Fact]
     public void AnUnknownOptionOrAMissingValueExitsWithOne()
     {
-        var unknown = InstallSupportExe.Run(Path.GetTempPath(), null, "--bogus");
+        var unknown = InstallSupportExe.Run(Path.GetTempPath(), null, null, "--bogus");
         Assert.Equal(1, unknown.ExitCode);
         Assert.Contains("--bogus", unknown.Error);
 
-        var noValue = InstallSupportExe.Run(Path.GetTempPath(), null, "--install-path");
+        var noValue = InstallSupportExe.Run(Path.GetTempPath(), null, null, "--install-path");
         Assert.Equal(1, noValue.ExitCode);
         Assert.Contains("--install-path", noValue.Error);
     }
