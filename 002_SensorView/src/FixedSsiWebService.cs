@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using SensorView.SoapExtensions;
 
@@ -17,5 +18,27 @@ namespace SensorView
 		}
 
 		public ProgressDelegate ProgressDelegate { get; set; }
+
+		/// <summary>
+		/// The Content-Length of the last response, -1 when it had none; the progress extension
+		/// reports it as the total.
+		/// </summary>
+		internal long ResponseContentLength { get; private set; }
+
+		protected override WebResponse GetWebResponse(WebRequest request)
+		{
+			return Remember(base.GetWebResponse(request));
+		}
+
+		protected override WebResponse GetWebResponse(WebRequest request, IAsyncResult result)
+		{
+			return Remember(base.GetWebResponse(request, result));
+		}
+
+		private WebResponse Remember(WebResponse response)
+		{
+			ResponseContentLength = response.ContentLength;
+			return response;
+		}
 	}
 }

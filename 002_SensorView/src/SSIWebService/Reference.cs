@@ -39,6 +39,7 @@ namespace SensorView.SSIWebService
 		}
 
 		[SoapDocumentMethod(Namespace + "GetProductRev3", RequestNamespace = Namespace, ResponseNamespace = Namespace, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+		[SoapExtensions.ProgressExtension]
 		[return: XmlElement(DataType = "base64Binary")]
 		public byte[] GetProductRev3(string channel, string request)
 		{
