@@ -6,6 +6,7 @@
 //
 // It listens on every host name of the port, so it also answers requests sent to it as a proxy.
 // Builds are compared as dotted numbers; an unknown channel or build is answered with a SOAP fault.
+// A revision that is not there is named in the revisions' message, and refused by GetProductRev3.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -132,6 +133,11 @@ internal static class SsiServer
                     latestAvailable = latest
                 });
             case "GetProductRev3":
+                if (requested.Length > 0 && !hasRequested)
+                {
+                    throw new FaultException(string.Format("Unknown build {0} on channel {1}", requested, channel));
+                }
+
                 return Convert.ToBase64String(File.ReadAllBytes(Path.Combine(channelDir, (hasRequested ? requested : latest) + ".7z")));
             default:
                 throw new FaultException(string.Format("Unknown method {0}", call.LocalName));

@@ -19,6 +19,7 @@ public class OfflineUpdateTests
             var result = tree.RunHere("yes\n", "--check-updates-available", "--installer-version", "Installer 3.2.1");
 
             Assert.Equal(0, result.ExitCode);
+            Assert.Contains("Upgrading SensorView to 8.0.1 may cause ADC devices to become incompatible", result.Error);
             Assert.Contains("Build name of revision is 8.0.1", tree.Log);
             Assert.True(File.Exists(tree.App + "8.0.1/setup.exe"));
             Assert.Equal("--non-interactive --verbose --update-from-active\n", tree.Calls(tree.App + "8.0.1"));

@@ -70,11 +70,13 @@ public class CollectionTests
     public void BlockingQueueHandsItemsToAWaitingConsumer()
     {
         var queue = new BlockingQueue<int>();
-        var consumer = System.Threading.Tasks.Task.Run(() => queue.Dequeue() + queue.Dequeue());
+        var sum = 0;
+        var consumer = new System.Threading.Thread(() => sum = queue.Dequeue() + queue.Dequeue());
+        consumer.Start();
         queue.Enqueue(2);
         queue.Enqueue(3);
-        Assert.True(consumer.Wait(5000));
-        Assert.Equal(5, consumer.Result);
+        Assert.True(consumer.Join(5000));
+        Assert.Equal(5, sum);
     }
 
     [Fact]
