@@ -74,10 +74,5 @@ namespace SensorView.FileSystem
             {
             }
         }
-
-        public override string ToString()
-        {
-            return _path;
-        }
     }
 }
