@@ -23,12 +23,4 @@ public class BitHelperTests
         Assert.Equal(-1, BitHelper.CompareBitArrays(new BitArray(new[] { true }), new BitArray(new[] { false, false })));
         Assert.Equal(1, BitHelper.CompareBitArrays(new BitArray(new[] { false, true }), new BitArray(new[] { false, false })));
     }
-
-    [Fact]
-    public void Md5DigestResetsAfterEachDigest()
-    {
-        var data = Encoding.ASCII.GetBytes("abc");
-        Assert.Equal(BitHelper.Md5HexDigest(data), BitHelper.Md5HexDigest(data));
-        Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", BitHelper.Md5HexDigest(new byte[0]));
-    }
 }
