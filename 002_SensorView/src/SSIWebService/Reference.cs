@@ -1,6 +1,5 @@
 // The SOAP client of the update web service (document/literal), in the form wsdl.exe writes one.
 using System.ComponentModel;
-using System.Threading;
 using System.Web.Services;
 using System.Web.Services.Description;
 using System.Web.Services.Protocols;
@@ -12,9 +11,6 @@ namespace SensorView.SSIWebService
 	public partial class SsiWebService : SoapHttpClientProtocol
 	{
 		public const string Namespace = "http://updates.example/registration/";
-
-		private SendOrPostCallback GetProductRev3OperationCompleted;
-		private SendOrPostCallback GetProductRevList3OperationCompleted;
 
 		public SsiWebService()
 		{
@@ -49,17 +45,7 @@ namespace SensorView.SSIWebService
 
 		public void GetProductRev3Async(string channel, string request)
 		{
-			GetProductRev3Async(channel, request, null);
-		}
-
-		public void GetProductRev3Async(string channel, string request, object userState)
-		{
-			if (GetProductRev3OperationCompleted == null)
-			{
-				GetProductRev3OperationCompleted = OnGetProductRev3OperationCompleted;
-			}
-
-			InvokeAsync("GetProductRev3", new object[] { channel, request }, GetProductRev3OperationCompleted, userState);
+			InvokeAsync("GetProductRev3", new object[] { channel, request }, OnGetProductRev3OperationCompleted, null);
 		}
 
 		private void OnGetProductRev3OperationCompleted(object arg)
@@ -81,17 +67,7 @@ namespace SensorView.SSIWebService
 
 		public void GetProductRevList3Async(string channel, string auth_key, string product, string curProductRev, string svRev, bool ssi, string[][] gateways)
 		{
-			GetProductRevList3Async(channel, auth_key, product, curProductRev, svRev, ssi, gateways, null);
-		}
-
-		public void GetProductRevList3Async(string channel, string auth_key, string product, string curProductRev, string svRev, bool ssi, string[][] gateways, object userState)
-		{
-			if (GetProductRevList3OperationCompleted == null)
-			{
-				GetProductRevList3OperationCompleted = OnGetProductRevList3OperationCompleted;
-			}
-
-			InvokeAsync("GetProductRevList3", new object[] { channel, auth_key, product, curProductRev, svRev, ssi, gateways }, GetProductRevList3OperationCompleted, userState);
+			InvokeAsync("GetProductRevList3", new object[] { channel, auth_key, product, curProductRev, svRev, ssi, gateways }, OnGetProductRevList3OperationCompleted, null);
 		}
 
 		private void OnGetProductRevList3OperationCompleted(object arg)
