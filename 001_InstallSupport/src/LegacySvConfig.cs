@@ -103,6 +103,8 @@ namespace InstallSupport
 	        cmd.Connection = oConn;
 	        cmd.CommandText = "SELECT Auth FROM InstallInfo";
 
+	        using (oConn)
+	        using (cmd)
 	        using (OleDbDataReader reader = cmd.ExecuteReader())
 	        {
 	            // Only the first row is used; an empty table falls through to the exception below.

@@ -216,19 +216,19 @@ namespace InstallSupport
                     SetIcons(options.IconPath, options.DesktopPath, options.StartPath);
                 }
 
-                if (options.InstallSensorView)
+                if (options.InstallSensorView && !InstallSensorView(options.InstallPath))
                 {
-                    InstallSensorView(options.InstallPath);
+                    return 1;
                 }
 
-                if (options.InstallComkit)
+                if (options.InstallComkit && !InstallComkit(GetInstalledSetupPath(options.InstallPath)))
                 {
-                    InstallComkit(GetInstalledSetupPath(options.InstallPath));
+                    return 1;
                 }
 
-                if (options.InstallPlugins)
+                if (options.InstallPlugins && !InstallPlugins(GetInstalledSetupPath(options.InstallPath)))
                 {
-                    InstallPlugins(GetInstalledSetupPath(options.InstallPath));
+                    return 1;
                 }
 
                 if (options.UninstallPlugins && !options.UninstallSensorView)
@@ -367,12 +367,14 @@ namespace InstallSupport
                     throw new Exception("Application archive is either null or empty");
                 }
 
-                FileStream fileStream = new FileStream(options.OutputFile, FileMode.CreateNew);
-                BinaryWriter writer = new BinaryWriter(fileStream);
-                writer.Write(image, 0, image.Length);
-                writer.Flush();
-                writer.Close();
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(options.OutputFile, FileMode.CreateNew))
+                {
+                    BinaryWriter writer = new BinaryWriter(fileStream);
+                    writer.Write(image, 0, image.Length);
+                    writer.Flush();
+                    writer.Close();
+                    fileStream.Close();
+                }
 
                 Log.WriteLog("Successfully downloaded application archive");
                 return true;
@@ -518,7 +520,7 @@ namespace InstallSupport
 
             string[] dirs = Directory.GetDirectories(appRoot);
 
-            if (dirs.Length > 1)
+            if (dirs.Length != 1)
             {
                 throw new Exception("Unexpected number of SensorView installs exist in App");
             }

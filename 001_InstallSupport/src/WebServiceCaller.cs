@@ -121,22 +121,23 @@ namespace InstallSupport
             {
                 ResetState();
                 _ws_timeout.Start();
-                // A handler is added on every call and never removed, so repeated calls on the
-                // same instance run the completed handler several times.
+                // The completed handler removes itself, so handlers do not pile up on the shared
+                // instance.
                 _webService.GetProductRevList3Completed+=_webService_GetProductRevList3Completed;
                 _webService.GetProductRevList3Async(channel, auth_key, product, curProductRev, svRev, ssi, gateways);
             }
             catch (Exception e)
             {
-                // Unlike GetSensorView, this path does not set RequestCompleted, so a waiter is
-                // not released on a synchronous failure.
+                // Releases waiters immediately when the request could not even be started.
                 RequestError = e;
                 _ws_timeout.Stop();
+                RequestCompleted.Set();
             }
         }
 
         void _webService_GetProductRevList3Completed(object sender, GetProductRevList3CompletedEventArgs e)
         {
+            _webService.GetProductRevList3Completed -= _webService_GetProductRevList3Completed;
             _ws_timeout.Stop();
 
             // Result is read only when there is no error, since accessing Result on a failed call
@@ -191,6 +192,7 @@ namespace InstallSupport
 
         void _webService_GetProductRev3Completed(object sender, GetProductRev3CompletedEventArgs e)
         {
+            _webService.GetProductRev3Completed -= _webService_GetProductRev3Completed;
             _ws_timeout.Stop();
 
             RequestError = e.Error;

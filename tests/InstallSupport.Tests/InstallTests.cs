@@ -70,6 +70,29 @@ public class InstallTests
         }
     }
 
+    [Theory]
+    [InlineData("--install")]
+    [InlineData("--install-comkit")]
+    [InlineData("--install-plugins")]
+    public void FailingSetupFailsTheInstallJobs(string option)
+    {
+        using (var tree = new Tree())
+        {
+            if (option != "--install")
+            {
+                Assert.Equal(0, tree.RunHere(null, "--install").ExitCode);
+                File.Delete(tree.App + "7.9.0/calls.log");
+            }
+
+            // setup.exe exits 1 when it cannot append to its calls.log.
+            Directory.CreateDirectory(tree.App + "7.9.0/calls.log");
+            var result = tree.RunHere(null, option);
+
+            Assert.Equal(1, result.ExitCode);
+            Assert.Contains("failed with command line", tree.Log);
+        }
+    }
+
     [Fact]
     public void UninstallRunsSetupAndNeedsTheSiteName()
     {
