@@ -34,6 +34,12 @@ public class UpdateRequestTests
         }
 
         Assert.Equal("7.10", (string)JObject.Parse(JsonHelper.Serialize(messages[0]))["productToUpdateVersion"]);
+
+        var server = new WindowsVersionInfo(6, 1, false);
+        var converter = new WindowsInfoConverter();
+        var written = Newtonsoft.Json.JsonConvert.SerializeObject(server, converter);
+        Assert.Equal("{\"isNtWorkstation\":false,\"major\":6,\"minor\":1}", written);
+        Assert.True(Newtonsoft.Json.JsonConvert.DeserializeObject<WindowsVersionInfo>(written, converter) == server);
     }
 
     [Fact]

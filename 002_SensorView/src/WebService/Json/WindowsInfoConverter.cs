@@ -9,9 +9,9 @@ namespace SensorView.WebService.Json
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 		{
 			var windowsInformation = (WindowsVersionInfo) value;
-			// Writes with the serializer's normal contract. This converter only changes how the
-			// value is read.
-			serializer.Serialize(writer, windowsInformation);
+			// Writes the camel-case keys that ReadJson reads, in the order JsonHelper.Serialize
+			// writes them. Handing the value back to the serializer would pick this converter again.
+			new JObject(new JProperty("isNtWorkstation", windowsInformation.IsNtWorkstation), new JProperty("major", windowsInformation.Major), new JProperty("minor", windowsInformation.Minor)).WriteTo(writer);
 		}
 
 		public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
