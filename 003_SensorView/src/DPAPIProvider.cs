@@ -7,12 +7,11 @@ namespace SensorView
     public class DPAPIProvider
     {
         /// <summary>
-        /// ASCII encoding turns non-ASCII characters into '?', so they do not come back on
-        /// unprotect.
+        /// The secret is protected as UTF-8, which reads ASCII-only secrets as ASCII did.
         /// </summary>
         public static byte[] ProtectData(string input, DPAPI.KeyType keyType)
         {
-            return DPAPI.Encrypt(keyType, Encoding.ASCII.GetBytes(input), null, string.Empty);
+            return DPAPI.Encrypt(keyType, Encoding.UTF8.GetBytes(input), null, string.Empty);
         }
 
         public static string UnprotectData(byte[] input)
@@ -20,7 +19,7 @@ namespace SensorView
             try
             {
                 string a;
-                return Encoding.ASCII.GetString(DPAPI.Decrypt(input, null, out a));
+                return Encoding.UTF8.GetString(DPAPI.Decrypt(input, null, out a));
             }
             catch (Exception e)
             {

@@ -23,6 +23,9 @@ public class WindowsTests
         Assert.True(WindowsVersionHelper.Windows7 < WindowsVersionHelper.WindowsServer08R2);
         Assert.True(WindowsVersionHelper.WindowsServer08R2 < WindowsVersionHelper.Windows8);
         Assert.False(WindowsVersionHelper.Windows7 > null);
+        WindowsVersionInfo none = null;
+        Assert.True(none == null);
+        Assert.False(none != null);
     }
 
     [Fact]
@@ -35,6 +38,7 @@ public class WindowsTests
             Assert.Equal("secret", DPAPIProvider.UnprotectData(blob));
         }
 
+        Assert.Equal("s\u00e9cret", DPAPIProvider.UnprotectData(DPAPIProvider.ProtectData("s\u00e9cret", DPAPI.KeyType.UserKey)));
         Assert.Equal("", DPAPIProvider.UnprotectData(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }));
     }
 }

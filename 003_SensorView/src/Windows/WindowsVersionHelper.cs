@@ -197,6 +197,7 @@ namespace SensorView.Windows
 			public static bool operator == (WindowsVersionInfo lhs, WindowsVersionInfo rhs)
 			{
 				return
+					ReferenceEquals(lhs, rhs) ||
 					!ObjectHelper.EitherNull(lhs, rhs) &&
 					lhs.CompareTo(rhs) == 0;
 			}
