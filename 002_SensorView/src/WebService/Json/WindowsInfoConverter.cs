@@ -9,8 +9,8 @@ namespace SensorView.WebService.Json
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 		{
 			var windowsInformation = (WindowsVersionInfo) value;
-			// Writes the camel-case keys that ReadJson reads, in the order JsonHelper.Serialize
-			// writes them. Handing the value back to the serializer would pick this converter again.
+			// Writes the camel-case keys that ReadJson reads, in the order of the class's properties.
+			// Handing the value back to the serializer would pick this converter again.
 			new JObject(new JProperty("isNtWorkstation", windowsInformation.IsNtWorkstation), new JProperty("major", windowsInformation.Major), new JProperty("minor", windowsInformation.Minor)).WriteTo(writer);
 		}
 
