@@ -10,7 +10,7 @@ using System.Threading;
 public static class InstallSupportExe
 {
     public static readonly string Root = FindRoot();
-    public static readonly string ExePath = Path.Combine(Root, "001_InstallSupport", "bin", "Debug", "net48", "InstallSupport.exe");
+    public static readonly string ExePath = Path.Combine(Root, "InstallSupport", "bin", "Debug", "net48", "InstallSupport.exe");
 
     public class Result
     {
