@@ -38,8 +38,7 @@ namespace InstallSupport
         {
             // The working directory defaults to the folder that holds the exe. A bare file name
             // resolves against the current directory.
-            var parentDirPath = new FileInfo(exePath);
-            return InvokeApp(commandLine, exePath, logAllOutput, parentDirPath.Directory.FullName, out stdOut,
+            return InvokeApp(commandLine, exePath, logAllOutput, new FileInfo(exePath).Directory.FullName, out stdOut,
                 out exitCode);
         }
 

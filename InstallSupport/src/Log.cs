@@ -36,7 +36,7 @@ namespace InstallSupport
             {
                 Directory.CreateDirectory(InstallPath);
                 // Permissions are applied only when this call creates the folder.
-                Program.SetFilePermissions(InstallPath, 0x10000000);
+                Program.SetFilePermissions(InstallPath, (uint)Program.Permissions.GenericAll);
             } 
             
             File.AppendAllText(InstallLog, data);

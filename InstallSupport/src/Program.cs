@@ -201,7 +201,7 @@ namespace InstallSupport
                     SetProxySettings(options.SetProxy);
                 }
 
-                if (options.DownloadApplication && !InstallSensorView(options))
+                if (options.DownloadApplication && !DownloadApplication(options))
                 {
                     return 1;
                 }
@@ -299,11 +299,11 @@ namespace InstallSupport
         /// </summary>
         /// <param name="options"> download options</param>
         /// <returns>True if successful.</returns>
-        private static bool InstallSensorView(Options options)
+        private static bool DownloadApplication(Options options)
         {
-            string webUiVersion = RegistryHelper.GetMaxInstalledFrameworkVersion();
+            string frameworkVersion = RegistryHelper.GetMaxInstalledFrameworkVersion();
 
-            Program.ValidateArgs(options.OutputFile, webUiVersion);
+            Program.ValidateArgs(options.OutputFile, frameworkVersion);
 
             try
             {
@@ -363,7 +363,7 @@ namespace InstallSupport
                         Log.WriteLog("Error, binary image retrieved 0 length");
                     }
 
-                    Log.WriteLog(string.Format("Attempted to download:  {0}, {1}, {2}", SSI.Channel, options.InstallerVersion, webUiVersion));
+                    Log.WriteLog(string.Format("Attempted to download:  {0}, {1}, {2}", SSI.Channel, options.InstallerVersion, frameworkVersion));
                     throw new Exception("Application archive is either null or empty");
                 }
 
@@ -585,14 +585,14 @@ namespace InstallSupport
 
             AppSetupWrapper wrapper = new AppSetupWrapper(setupPath);
             wrapper.QueueInstallComKit();
-            bool isRunningFailure = wrapper.Run();
+            bool success = wrapper.Run();
 
-            if (isRunningFailure)
+            if (success)
             {
                 Log.WriteLog(string.Format("Comkit successfully installed from {0}", GetVersionFromSetup(setupPath)));
             }
 
-            return isRunningFailure;
+            return success;
         }
 
         /// <summary>
@@ -618,14 +618,14 @@ namespace InstallSupport
 
             AppSetupWrapper wrapper = new AppSetupWrapper(setupPath);
             wrapper.QueueInstallService();
-            bool isRunningFailure = wrapper.Run();
+            bool success = wrapper.Run();
 
-            if (isRunningFailure)
+            if (success)
             {
                 Log.WriteLog(string.Format("Plugins successfully installed from {0}", GetVersionFromSetup(setupPath)));
             }
 
-            return isRunningFailure;
+            return success;
         }
 
         /// <summary>
@@ -995,11 +995,11 @@ namespace InstallSupport
 
             foreach (string directory in Directory.GetDirectories(CombinePaths(installPath, "SensorView", "App")))
             {
-                DirectoryInfo fi = new DirectoryInfo(directory);
+                DirectoryInfo buildDir = new DirectoryInfo(directory);
 
-                if (fi.Name == latestBuildName)
+                if (buildDir.Name == latestBuildName)
                 {
-                    Log.WriteLog(string.Format("Version {0} is already installed", fi.Name));
+                    Log.WriteLog(string.Format("Version {0} is already installed", buildDir.Name));
                     alreadyInstalled = true;
                 }
             }

@@ -21,19 +21,13 @@ namespace InstallSupport
         {
             get
             {
-                // extract values
-                var host = Hostname;
-                var port = Port;
-                var user = Username;
-                var pass = Pass;
-
-                var proxyUrl = Convert.ToString(String.IsNullOrEmpty(port) ? "http://{0}" : "http://{0}:{1}");
-                var proxyUri = new Uri(String.Format(proxyUrl, host, port));
+                var proxyUrl = String.IsNullOrEmpty(Port) ? "http://{0}" : "http://{0}:{1}";
+                var proxyUri = new Uri(String.Format(proxyUrl, Hostname, Port));
                 NetworkCredential credentials = null;
                 // Credentials are attached only with a username; a password alone is ignored.
-                if (!String.IsNullOrEmpty(user))
+                if (!String.IsNullOrEmpty(Username))
                 {
-                    credentials = new NetworkCredential(user, pass);
+                    credentials = new NetworkCredential(Username, Pass);
                 }
 
                 // false means local addresses still go through the proxy; no bypass list is used.
