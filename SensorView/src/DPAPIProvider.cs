@@ -18,8 +18,8 @@ namespace SensorView
         {
             try
             {
-                string a;
-                return Encoding.UTF8.GetString(DPAPI.Decrypt(input, null, out a));
+                string description;
+                return Encoding.UTF8.GetString(DPAPI.Decrypt(input, null, out description));
             }
             catch (Exception e)
             {

@@ -16,8 +16,7 @@ namespace SensorView
 			{
 				// Created lazily on first read, so leaf nodes carry no list until Children is
 				// touched; IsLeaf touches it and allocates one.
-				NodeCollection c = _children ?? new NodeCollection(this);
-				return _children = c;
+				return _children ?? (_children = new NodeCollection(this));
 			}
 			set
 			{

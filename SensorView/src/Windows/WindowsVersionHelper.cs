@@ -97,11 +97,11 @@ namespace SensorView.Windows
 			{
 				get
 				{
-					var kf = new KernelSystemInfoStruct();
+					var systemInfo = new KernelSystemInfoStruct();
 					// Native rather than plain system info, so a 32-bit process on a 64-bit system
 					// still reports the host architecture.
-					GetNativeSystemInfo(ref kf);
-					return kf;
+					GetNativeSystemInfo(ref systemInfo);
+					return systemInfo;
 				}
 			}
 			private static KernelVersionInfoStruct KernelVersionInfo
@@ -110,15 +110,15 @@ namespace SensorView.Windows
 				{
 					// The size field must be set before the call, because GetVersionEx uses it to
 					// pick which struct version to fill.
-					var kf = new KernelVersionInfoStruct()
+					var versionInfo = new KernelVersionInfoStruct()
 					{
 						dwOSVersionInfoSize = (uint)Marshal.SizeOf(typeof(KernelVersionInfoStruct))
 					};
 
 					// The return value is ignored; on failure the struct is returned with only its
 					// size field set.
-					GetVersionEx(ref kf);
-					return kf;
+					GetVersionEx(ref versionInfo);
+					return versionInfo;
 				}
 			}
 
@@ -160,13 +160,13 @@ namespace SensorView.Windows
 			{
 				// exception:
 				// workstation versions 5.1 and 5.2 (WindowsXp) are considered equal
-				bool nossxpEqual =
+				bool xpVersionsEqual =
 					Major == 5 && other.Major == 5 &&
 					(Minor == 1 || Minor == 2) && (other.Minor == 1 || other.Minor == 2) &&
 					IsNtWorkstation && other.IsNtWorkstation;
 				// Applies only when both sides are workstations; a 5.2 server still compares as
 				// greater than 5.1.
-				if(nossxpEqual) return 0;
+				if(xpVersionsEqual) return 0;
 
 				int res;
 				res = Major.CompareTo(other.Major);
