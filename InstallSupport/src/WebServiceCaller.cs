@@ -90,9 +90,9 @@ namespace InstallSupport
         /// <summary>
         /// Resets the sliding timeout timer on progress extensions
         /// </summary>
-        /// <param name="e"></param>
+        /// <param name="sender"></param>
         /// <param name="args"></param>
-        void ProgressCallback(object e, SensorView.SoapExtensions.ProgressEventArgs args)
+        void ProgressCallback(object sender, SensorView.SoapExtensions.ProgressEventArgs args)
         {
             // system has succesfully loaded the plugin
             ProgressExtensionLoaded = true;
